@@ -31,7 +31,7 @@ namespace UnityEngine {
   /// Orthographic, on an 800 by 600 pixel screen.
   /// </summary>
   public class Camera : Component {
-    public float orthographicSize = 5;
+    public float orthographicSize;
 
     public static Camera main => Object.FindObjectOfType<Camera>();
 
@@ -108,7 +108,7 @@ namespace UnityEngine {
   /// Keeps each vertex drawn in the last frame with its colour, so the host can print the quads.
   /// </summary>
   public static class GL {
-    public const int QUADS = 7;
+    public const int QUADS = 4;
     static Color colour;
     public static readonly List<(Vector3 vertex, Color colour)> vertices = new List<(Vector3, Color)>();
 

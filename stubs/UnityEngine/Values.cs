@@ -71,7 +71,7 @@ namespace UnityEngine {
     public static Color red => new Color(1, 0, 0);
     public static Color blue => new Color(0, 0, 1);
     public static Color gray => new Color(0.5f, 0.5f, 0.5f);
-    public override string ToString() => $"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})";
+    public override string ToString() => $"colour({r:F2}, {g:F2}, {b:F2}, {a:F2})";
   }
 
   public struct Rect {
@@ -89,7 +89,7 @@ namespace UnityEngine {
     public Vector3 min, max;
   }
 
-  public enum HideFlags { None, HideAndDontSave = 61 }
+  public enum HideFlags { None, HideAndDontSave }
 
   public static class Mathf {
     public const float Rad2Deg = (float)(180 / Math.PI);
@@ -124,7 +124,7 @@ namespace UnityEngine {
 }
 
 namespace UnityEngine.Rendering {
-  public enum BlendMode { SrcAlpha = 5, OneMinusSrcAlpha = 10 }
+  public enum BlendMode { SrcAlpha, OneMinusSrcAlpha }
 
   public enum CullMode { Off }
 }
