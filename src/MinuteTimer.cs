@@ -10,6 +10,8 @@ public class MinuteTimer
     private float runningSince;
     private bool running;
 
+    public bool IsRunning { get { return running; } }
+
     public void Reset()
     {
         countedSeconds = 0;

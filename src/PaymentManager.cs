@@ -37,7 +37,7 @@ public class PaymentManager : MonoBehaviour
     {
         // Once the timer reaches paymentTime it is paused first, so a payment is attempted once
         // per period rather than every frame.
-        if(_timer.getTotalSeconds() >= paymentTime)
+        if(_timer.IsRunning && _timer.getTotalSeconds() >= paymentTime)
         {
             _timer.Pause();
             if (GameManager.Instance.CanTakeMoney(nextPayment))

@@ -235,7 +235,10 @@ public class GameTests {
   [Fact]
   public void J11_PaymentsGrowRoundedUpAndAFailedOneEndsTheGame() {
     Host.Start();
-    Find<PaymentManager>().FirstPayment = 1001;
+    PaymentManager pm = Find<PaymentManager>();
+    pm.FirstPayment = 1001;
+    int failures = 0;
+    pm.OnFailedPayment.AddListener(() => failures++);
     Do("wait 0.02");
     Game.Money = 2100;
     Do("wait 61");
@@ -245,6 +248,8 @@ public class GameTests {
     Assert.True(Game.EndGameUI.activeSelf);
     Assert.Equal("Total Payed: £10.01\nBest Payed: £10.01", Game.EndScoreDisplay.text);
     Assert.Equal(1001, PlayerPrefs.GetInt("HighScore", 0));
+    Do("wait 1");
+    Assert.Equal(1, failures);
   }
 
   [Fact]
