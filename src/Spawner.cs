@@ -77,6 +77,8 @@ public class Spawner : Building {
       if (currentLevel < MAX_LEVEL) {
         currentLevel++;
         currentStats = l2Stats;
+        CancelInvoke("Spawn");
+        InvokeRepeating("Spawn", currentStats.SpawnRate, currentStats.SpawnRate);
       }
     }
 

@@ -97,6 +97,12 @@ public class GameTests {
     Assert.Equal(1000, Game.Money);
     Assert.Equal("Level 2", Game.infoPanel.LevelIndicator.text);
     Assert.Contains("Spawn Rate: 2", Game.infoPanel.InfoBox.text);
+    // The first ship at level 2 comes 2 s after the upgrade.
+    Find<Spawner>().l2Stats.chanceShipWillNeedFuel = 0;
+    Do("wait 1.5");
+    Assert.Null(Find<AIShip>());
+    Do("wait 0.6");
+    Assert.NotNull(Find<AIShip>());
   }
 
   [Fact]
