@@ -29,8 +29,8 @@ public class Harvestor : Building {
         IEnergyCollector ec = c.GetComponent(typeof(IEnergyCollector)) as IEnergyCollector;
         if (ec != null) {
           DrawLineTo(c.transform.position);
-          // Takes 1 joule per second from each collector in range, however many there are.
-          GameManager.Instance.SubmitEnergyToMainGrid(ec.TakeEnergy(1 * Time.deltaTime));
+          // Takes HarvestRate joules per second from each collector in range, however many there are.
+          GameManager.Instance.SubmitEnergyToMainGrid(ec.TakeEnergy(HarvestRate * Time.deltaTime));
         }
       }
 
