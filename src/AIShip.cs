@@ -55,7 +55,7 @@ public class AIShip : MonoBehaviour
                 }
 
 
-                if (!!cs)
+                if (cs)
                 {
                     //Checking out arrived destination
                     if (Vector2.Distance(transform.position, cs.ShipParkPosition.position) < 1f)
@@ -102,9 +102,9 @@ public class AIShip : MonoBehaviour
             float rot_z = Mathf.Atan2(diff.x, diff.y) * Mathf.Rad2Deg;
             transform.rotation = Quaternion.Euler(0f, 0f, -rot_z);
 
-            transform.position = Vector2.MoveTowards(transform.position, EndPortal.transform.position, 0.1f);
+            transform.position = Vector2.MoveTowards(transform.position, EndPortal.position, 0.1f);
 
-            if (!!EndPortal)
+            if (EndPortal)
             {
                 float destinationDistance = Vector2.Distance(transform.position, EndPortal.position);
                 //We've reached the portal so delete the ship
