@@ -17,7 +17,7 @@ public class CameraMove : MonoBehaviour {
 		float transV = Input.GetAxis("Vertical");
 		float Zoom = Input.GetAxis("Zoom")*ZoomSpeed;
 		// With invertZoom set, a positive Zoom axis shrinks orthographicSize, which zooms in.
-		Zoom *= invertZoom == true ? -1 : 1;
+		Zoom *= invertZoom ? -1 : 1;
 		float ZoomAmount = cam.orthographicSize + Zoom*Time.deltaTime;
 		// Keeps orthographicSize between 1 and 1000; a smaller size zooms in.
 		ZoomAmount = Mathf.Clamp(ZoomAmount, 1f, 1000f);

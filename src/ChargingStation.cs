@@ -45,7 +45,7 @@ public class ChargingStation : Building {
   }
 
   private string GetInfoText() {
-    return "Cost per joule: " + costPerJoule + "\nIn use: " + (!InUse ? "false" : "true");
+    return "Cost per joule: " + costPerJoule + "\nIn use: " + (InUse ? "true" : "false");
   }
 
   /// <summary>

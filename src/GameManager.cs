@@ -172,7 +172,7 @@ public class GameManager : MonoBehaviour {
       // Placement is refused if any collider other than the dummy's own overlaps its bounds.
       Collider2D[] colliders = Physics2D.OverlapAreaAll(ownCollider.bounds.min, ownCollider.bounds.max);
 
-      bool canPlace = true && hasCash;
+      bool canPlace = hasCash;
 
       foreach (Collider2D c in colliders) {
         if (c != ownCollider) {
@@ -182,7 +182,7 @@ public class GameManager : MonoBehaviour {
       }
 
       // Placing uses right mouse release; left click selects buildings.
-      if (Input.GetMouseButtonUp(1) && canPlace != false && hasCash != false) {
+      if (Input.GetMouseButtonUp(1) && canPlace && hasCash) {
         TakeMoney(selectedToBuild.GetComponent<Building>().cost);
 
         GameObject newBuilding = Instantiate(selectedToBuild);
