@@ -6,5 +6,5 @@ public interface IEnergyCollector
     /// <summary>
     /// Takes the requested joules and returns at most what the collector holds.
     /// </summary>
-    float TakeEnergy(float deltaTime);
+    float TakeEnergy(float joules);
 }

@@ -8,11 +8,10 @@ public class SolarPanel : Building, IEnergyCollector, IEnergySource {
   public Battery battery;
 
   /// <summary>
-  /// The argument is passed to the battery as joules to take. It returns at most the battery's
-  /// current energy.
+  /// Takes the joules from the battery. It returns at most the battery's current energy.
   /// </summary>
-  public float TakeEnergy(float deltaTime) {
-    return battery.TakeEnergy(deltaTime);
+  public float TakeEnergy(float joules) {
+    return battery.TakeEnergy(joules);
   }
 
   public void GiveEnergy(float joules) {
@@ -21,9 +20,9 @@ public class SolarPanel : Building, IEnergyCollector, IEnergySource {
 
   void Start() {
     // Shares this panel's battery with the level drawer so the bar shows its charge.
-    BatteryLevelDrawer blvld = GetComponent<BatteryLevelDrawer>();
-    if (blvld) {
-      blvld.battery = battery;
+    BatteryLevelDrawer levelDrawer = GetComponent<BatteryLevelDrawer>();
+    if (levelDrawer) {
+      levelDrawer.battery = battery;
     }
   }
 
