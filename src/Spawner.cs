@@ -84,7 +84,6 @@ public class Spawner : Building {
 
     public override void ShowInfo(BuildingInfoPanel infoPanel) {
       base.ShowInfo(infoPanel);
-      base.ShowInfo(infoPanel);
 
       infoPanel.Title.text = "Portal";
       infoPanel.InfoBox.text = GetInfoText();
