@@ -33,7 +33,7 @@ public class GameTests {
   static GameObject Preview() => Object.FindObjectsOfType<Collider2D>().Select(c => c.gameObject).FirstOrDefault(g => !g.GetComponent<MonoBehaviour>());
 
   [Fact]
-  public void J1_HudShowsMoneyGridAndPayment() {
+  public void HudShowsMoneyGridAndPayment() {
     Do("wait 1");
     Assert.Equal("Money: £1.00", Game.MoneyDisplay.text);
     Assert.Equal("Main Grid: 100J", Game.MainGridEnergyDisplay.text);
@@ -42,7 +42,7 @@ public class GameTests {
   }
 
   [Fact]
-  public void J2_PreviewFollowsPointerAndRightReleasePlaces() {
+  public void PreviewFollowsPointerAndRightReleasePlaces() {
     Do("press SolarPanel", "mouse 440 300", "wait 0.02");
     Assert.Equal(4, Preview().transform.position.x);
     Assert.Equal(Color.gray, Preview().GetComponent<SpriteRenderer>().color);
@@ -66,7 +66,7 @@ public class GameTests {
   }
 
   [Fact]
-  public void J3_ClickSelectsRefreshesAndClosesThePanel() {
+  public void ClickSelectsRefreshesAndClosesThePanel() {
     Place("SolarPanel", 440, 300);
     Do("click");
     Assert.Equal("Solar Panel", Game.infoPanel.Title.text);
@@ -80,7 +80,7 @@ public class GameTests {
   }
 
   [Fact]
-  public void J4_DestroyRemovesMoveLogsUpgradeRaisesThePortal() {
+  public void DestroyRemovesMoveLogsUpgradeRaisesThePortal() {
     var log = new StringWriter();
     System.Console.SetOut(log);
     Place("Harvestor", 480, 300);
@@ -118,7 +118,7 @@ public class GameTests {
   }
 
   [Fact]
-  public void J5_StarChargesAPanelInItsRing() {
+  public void StarChargesAPanelInItsRing() {
     Place("SolarPanel", 440, 300);
     Do("wait 1");
     // 34 units from the star: half of 10 J/s.
@@ -126,7 +126,7 @@ public class GameTests {
   }
 
   [Fact]
-  public void J6_PanelKeepsItsEnergyAndDrawsItsBar() {
+  public void PanelKeepsItsEnergyAndDrawsItsBar() {
     Place("SolarPanel", 700, 300);
     Find<SolarPanel>().GiveEnergy(25);
     Do("wait 0.02");
@@ -155,7 +155,7 @@ public class GameTests {
   }
 
   [Fact]
-  public void J7_HarvesterFeedsTheGridAndDrawsALine() {
+  public void HarvesterFeedsTheGridAndDrawsALine() {
     Place("SolarPanel", 440, 300);
     Place("Harvestor", 480, 300);
     Do("wait 2");
@@ -166,7 +166,7 @@ public class GameTests {
   }
 
   [Fact]
-  public void J8_PortalDropsItsPreviewAndSpawnsShips() {
+  public void PortalDropsItsPreviewAndSpawnsShips() {
     Place("Portal", 700, 200);
     Do("wait 0.1");
     Spawner portal = Find<Spawner>();
@@ -178,7 +178,7 @@ public class GameTests {
   }
 
   [Fact]
-  public void J9_ShipDocksChargesPaysAndLeaves() {
+  public void ShipDocksChargesPaysAndLeaves() {
     Place("Portal", 700, 200);
     Place("ChargingStation", 730, 210);
     Find<Spawner>().l1Stats.chanceShipWillNeedFuel = 1;
@@ -198,7 +198,7 @@ public class GameTests {
   }
 
   [Fact]
-  public void J10_StationSellsGridEnergyAtCostPerJoule() {
+  public void StationSellsGridEnergyAtCostPerJoule() {
     Place("ChargingStation", 600, 300);
     Assert.Equal(0.5f, Find<ChargingStation>().TakeEnergy(0.5f));
     Assert.Equal(99.5f, Game.MainGridEnergy);
@@ -239,7 +239,7 @@ public class GameTests {
   }
 
   [Fact]
-  public void J11_PaymentsGrowRoundedUpAndAFailedOneEndsTheGame() {
+  public void PaymentsGrowRoundedUpAndAFailedOneEndsTheGame() {
     Host.Start();
     PaymentManager pm = Find<PaymentManager>();
     pm.FirstPayment = 1001;
@@ -267,7 +267,7 @@ public class GameTests {
   }
 
   [Fact]
-  public void J12_RestartStartsAFreshGameAndQuitEnds() {
+  public void RestartStartsAFreshGameAndQuitEnds() {
     Do("wait 61");
     Time.timeScale = 0;
     Do("press Restart");
@@ -279,7 +279,7 @@ public class GameTests {
   }
 
   [Fact]
-  public void J13_AxesPanAndZoomWithinLimits() {
+  public void AxesPanAndZoomWithinLimits() {
     Do("axis Horizontal 1", "axis Vertical -1", "axis Zoom 1", "wait 1", "axis Horizontal 0", "axis Vertical 0");
     Camera camera = Camera.main;
     Assert.Equal(5, camera.transform.position.x, 3);
